@@ -250,7 +250,7 @@ namespace BeldeRia.NI3.Plugin.MsgPlus
 			BeldeRia.NI3.Client.Logic.Settings.APP_VERSION = "3.0b4";
 			BeldeRia.NI3.Client.Logic.Settings.APP_REGISTRY_PATH = "Software\\BeldeRia Technologies\\News Interceptor 3 Plugin for MsgPlus";
 			BeldeRia.NI3.Client.Logic.Settings.FILE_DEBUG = "NI3PluginMsgPlusDebug.txt";
-			BeldeRia.NI3.Client.Logic.AddDebugLog("Starting up News Interceptor 3 Plugin for MsgPlus " + BeldeRia.NI3.Client.Logic.Settings.APP_VERSION, "Main", LogType.Informational);
+			BeldeRia.NI3.Client.Logic.AddDebugLog("Starting up News Interceptor 3 Plugin for MsgPlus " + BeldeRia.NI3.Client.Logic.Settings.APP_VERSION, "Main", LogType.Debug);
 			UILogic.LoadSettingsFromDisk();
 			BeldeRia.NI3.Client.Logic.LoadSettingsFromDisk();
 			// One parser thread, so feeds are fetched one after another.
@@ -393,7 +393,7 @@ namespace BeldeRia.NI3.Plugin.MsgPlus
 		
 		private void StartRefreshAllFeeds()
 		{
-			FeedCollection oFeedCollection = BeldeRia.NI3.Client.Logic.GetFeedList(NewsListView.AllFeedsAllNews);
+			FeedCollection oFeedCollection = BeldeRia.NI3.Client.Logic.GetFeedList(NewsListView.Latest);
 			if (oFeedCollection.Count > 0)
 			{
 				_ParserManager.AddFeedList(oFeedCollection);
@@ -566,7 +566,7 @@ namespace BeldeRia.NI3.Plugin.MsgPlus
 		private void _WebService_CheckUpdateCompleted(bool callSuccess, ResponseCheckUpdate response)
 		{
 			// Non-short-circuit |: response.ErrorCode is read even when callSuccess is false.
-			if (callSuccess == false | response.ErrorCode != WebServiceErrorCode.Success)
+			if (callSuccess == false | response.ErrorCode != WebServiceErrorCode.NoError)
 			{
 				BeldeRia.NI3.Client.Logic.AddDebugLog("Error while trying to check for new version updates", "Main", LogType.Error);
 			}
@@ -577,7 +577,7 @@ namespace BeldeRia.NI3.Plugin.MsgPlus
 					// The response is kept because the version toast later reads its download
 					// page.
 					_ResponseCheckUpdate = response;
-					BeldeRia.NI3.Client.Logic.AddDebugLog("Newer version of application is available for download.", "Main", LogType.Informational);
+					BeldeRia.NI3.Client.Logic.AddDebugLog("Newer version of application is available for download.", "Main", LogType.Debug);
 					_NewPluginVersionAvailable = 1;
 				}
 			}

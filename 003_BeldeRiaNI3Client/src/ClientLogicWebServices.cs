@@ -169,7 +169,7 @@ namespace BeldeRia.NI3.Client
 			{
 				// Only set when UseProxy is on; otherwise the default proxy of
 				// SoapHttpClientProtocol is kept.
-				this.Proxy = (IWebProxy)Helper.Helper.GetProxyObject();
+				this.Proxy = (IWebProxy)Helper.GetProxyObject();
 			}
 		}
 		#endregion

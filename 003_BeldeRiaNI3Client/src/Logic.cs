@@ -160,7 +160,7 @@ namespace BeldeRia.NI3.Client
                 return false;
             }
 
-            Logic.AddDebugLog("Loaded settings from disk.", "Logic", LogType.Information);
+            Logic.AddDebugLog("Loaded settings from disk.", "Logic", LogType.Debug);
             return true;
         }
 
@@ -192,7 +192,7 @@ namespace BeldeRia.NI3.Client
 
             #endregion
 
-            Logic.AddDebugLog("Saved settings to disk.", "Logic", LogType.Information);
+            Logic.AddDebugLog("Saved settings to disk.", "Logic", LogType.Debug);
         }
 
         /// <summary>
@@ -607,7 +607,7 @@ namespace BeldeRia.NI3.Client
                     category.ID = _CurrentIdCategory++;
                     categoryList.Add(category);
 
-                    AddDebugLog("Added category '" + category.Name + "' to list " + view.ToString(), "Logic", LogType.Information);
+                    AddDebugLog("Added category '" + category.Name + "' to list " + view.ToString(), "Logic", LogType.Debug);
                 }
                 else
                 {
@@ -713,7 +713,7 @@ namespace BeldeRia.NI3.Client
                         tempCategory.FeedList.Add(feed);
                     }
 
-                    AddDebugLog("Added feed '" + feed.Title + "' to list", "Logic", LogType.Information);
+                    AddDebugLog("Added feed '" + feed.Title + "' to list", "Logic", LogType.Debug);
                 }
                 else
                 {
@@ -766,7 +766,7 @@ namespace BeldeRia.NI3.Client
                     tempCategory.FeedList.Add(updateFeed);
                 }
 
-                AddDebugLog("Updated feed '" + updateFeed.Title + "' to list", "Logic", LogType.Information);
+                AddDebugLog("Updated feed '" + updateFeed.Title + "' to list", "Logic", LogType.Debug);
             }
             catch (Exception ex)
             {
@@ -863,7 +863,7 @@ namespace BeldeRia.NI3.Client
                     tempFeed.NewsList.Add(news);
                 }
 
-                AddDebugLog("Added news '" + news.Title + "' to list", "Logic", LogType.Information);
+                AddDebugLog("Added news '" + news.Title + "' to list", "Logic", LogType.Debug);
             }
             catch (Exception ex)
             {
@@ -892,7 +892,7 @@ namespace BeldeRia.NI3.Client
                 updateCategory = categoryList[updatedCategory.ID.ToString()];
                 updateCategory.Name = updatedCategory.Name;
 
-                Logic.AddDebugLog("Updated category '" + updateCategory.Name + "' to list", "Logic", LogType.Information);
+                Logic.AddDebugLog("Updated category '" + updateCategory.Name + "' to list", "Logic", LogType.Debug);
             }
             catch (Exception ex)
             {
@@ -982,7 +982,7 @@ namespace BeldeRia.NI3.Client
 
                 resultBool = true;
 
-                AddDebugLog("Removed news ID '" + idNews.ToString() + "' from list", "Logic", LogType.Information);
+                AddDebugLog("Removed news ID '" + idNews.ToString() + "' from list", "Logic", LogType.Debug);
             }
             catch (Exception ex)
             {
@@ -1032,7 +1032,7 @@ namespace BeldeRia.NI3.Client
 
                 resultBool = true;
 
-                AddDebugLog("Removed feed ID '" + idFeed.ToString() + "' from list", "Logic", LogType.Information);
+                AddDebugLog("Removed feed ID '" + idFeed.ToString() + "' from list", "Logic", LogType.Debug);
             }
             catch (Exception ex)
             {
@@ -1073,7 +1073,7 @@ namespace BeldeRia.NI3.Client
 
                 resultBool = true;
 
-                AddDebugLog("Removed category ID '" + idCategory.ToString() + "' from list", "Logic", LogType.Information);
+                AddDebugLog("Removed category ID '" + idCategory.ToString() + "' from list", "Logic", LogType.Debug);
             }
             catch (Exception ex)
             {

@@ -258,7 +258,7 @@ namespace BeldeRia.NI3.Client
 			catch (Exception e)
 			{
 				// save error code
-				_LastErrorCode = ParserErrorCode.ErrorLoading;
+				_LastErrorCode = ParserErrorCode.ErrorLoadingXml;
 				_LastErrorMessage = e.Message;
 			}
 			finally

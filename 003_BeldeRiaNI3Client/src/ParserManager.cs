@@ -126,7 +126,7 @@ namespace BeldeRia.NI3.Client
 				feed = _CurrentFeedList[0];
 				// FeedStarted must have a subscriber, or this throws on the UI thread.
 				FeedStarted(true, feed);
-				Logic.AddDebugLog("Parsing feed url " + feed.Url, "ParserManager", LogType.Info);
+				Logic.AddDebugLog("Parsing feed url " + feed.Url, "ParserManager", LogType.Debug);
 				_CurrentFeedList.Remove(0);
 
                 // parse
@@ -150,7 +150,7 @@ namespace BeldeRia.NI3.Client
             bool noErrors = true;
 
             // update
-            tempFeed = Logic.GetFeed(Helper.UrlWithoutMyRssCache(response.Parser.Url), NewsListView.SubscribedNews);
+            tempFeed = Logic.GetFeed(Helper.UrlWithoutMyRssCache(response.Parser.Url), NewsListView.Latest);
             // GetFeed's result is used before the null check below, so an unknown url throws here.
             tempFeed.DateLastParsed = DateTime.Now;
 
@@ -186,12 +186,12 @@ namespace BeldeRia.NI3.Client
 
 					// save news
 					news.IdFeed = tempFeed.ID;
-					news = Logic.AddNews(news, NewsListView.SubscribedNews);
+					news = Logic.AddNews(news, NewsListView.Latest);
 
 					tempFeed.NewsList.Add(news);
 					// The list is trimmed after each added item, so it never grows past
 					// NewsListMaxItems during a parse.
-					Logic.VerifyNewsListLength(NewsListView.SubscribedNews, Logic.Settings.NewsListMaxItems);
+					Logic.VerifyNewsListLength(NewsListView.Latest, Logic.Settings.NewsListMaxItems);
 					
 					TotalNewsFound++;
                     noErrors = true;
@@ -222,12 +222,12 @@ namespace BeldeRia.NI3.Client
             else
             {
                 // status
-                tempFeed.Status = FeedStatus.Error;
+                tempFeed.Status = FeedStatus.ErrorServer;
                 tempFeed.TotalErrors++;
             }
 
 			FeedParsed(noErrors, tempFeed);
-			Logic.AddDebugLog("Parsing done url " + response.Parser.Url, "ParserManager", LogType.Info);
+			Logic.AddDebugLog("Parsing done url " + response.Parser.Url, "ParserManager", LogType.Debug);
 			// The decrement must come before the completion check, or the last finishing parse
 			// would never see zero.
 			_CurrentNumberThreads = _CurrentNumberThreads - 1;
@@ -253,7 +253,7 @@ namespace BeldeRia.NI3.Client
 			// several parses.
 			tmrParse.Tick += new EventHandler(tmrParse_Tick);
 
-			Logic.AddDebugLog("Tick", "ParserManager", LogType.Info);
+			Logic.AddDebugLog("Tick", "ParserManager", LogType.Debug);
 		}
 
 		/// <summary>

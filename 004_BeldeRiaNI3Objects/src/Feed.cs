@@ -9,10 +9,10 @@ namespace BeldeRia.NI3.Objects
 	{
 		/// <summary>
 		/// Undefined is -1 so it differs from the zero default of the enum; a new Feed starts
-		/// Undefined, not Parsed.
+		/// Undefined, not Idle.
 		/// </summary>
 		Undefined	 = -1,		// The status isn't defined
-		Parsed       = 0,		// The feed has been parsed
+		Idle         = 0,		// The feed has been parsed
 		Parsing      = 1,		// The feed is in the parsing queue
 		ErrorServer  = 2,		// The feed is unavailable
 	}
@@ -23,10 +23,10 @@ namespace BeldeRia.NI3.Objects
     public enum ParserErrorCode
     {
         NoError = 0,                // No error
-        InvalidUrl = 1,             // URL invalid
-        ErrorGettingContent = 2,    // An error occured while getting xml content
+        URLEmpty = 1,               // URL invalid
+        ErrorDownloading = 2,       // An error occured while getting xml content
         ErrorLoadingXml = 3,        // An error occured while parsing XML
-        UnsupportedXmlFormat = 4,   // Feed in unsupported format
+        EntryUnknown = 4,           // Feed in unsupported format
     }
     
 	//

@@ -8,9 +8,9 @@ namespace BeldeRia.NI3.Objects
 	public enum LogType
 	{
 		/// <summary>
-		/// Values are ordered by severity, from Info 0 to Error 2.
+		/// Values are ordered by severity, from Debug 0 to Error 2.
 		/// </summary>
-		Info	 = 0,		// Information
+		Debug	 = 0,		// Information
 		Warning  = 1,		// Warning
 		Error    = 2,		// Error
 	}
@@ -39,7 +39,7 @@ namespace BeldeRia.NI3.Objects
 		// Default Constructor
 		//
 		public Log()
-			:this(0, String.Empty, DateTime.MinValue, String.Empty, LogType.Info)
+			:this(0, String.Empty, DateTime.MinValue, String.Empty, LogType.Debug)
 		{
 
 		}

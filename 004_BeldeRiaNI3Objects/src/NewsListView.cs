@@ -8,7 +8,7 @@ namespace BeldeRia.NI3.Objects
         /// <summary>
         /// Numbering starts at 1, so the enum's zero default names no view.
         /// </summary>
-        LatestNews = 1,
-        FavoriteNews = 2
+        Latest = 1,
+        Favorite = 2
     }
 }

@@ -55,7 +55,7 @@ namespace BeldeRia.NI3.Plugin
 			{
 				// Only a positive id loads a feed, so both 0 and negative ids open the dialog in
 				// add mode.
-				_Feed = Logic.GetFeed(idFeed, NewsListView.Flattened);
+				_Feed = Logic.GetFeed(idFeed, NewsListView.Latest);
 				SelectedCategoryId = _Feed.IdCategory;
 			}
 
@@ -298,13 +298,13 @@ namespace BeldeRia.NI3.Plugin
 			// branch.
 			switch (response.Parser.LastErrorCode)
 			{
-				case ParserErrorCode.NoContent:
+				case ParserErrorCode.ErrorDownloading:
 					System.Windows.Forms.MessageBox.Show(this, UILogic.Text.Show("feedErrorGettingContent"), UILogic.Text.Show("genError"), MessageBoxButtons.OK, MessageBoxIcon.Error);		
 					break;
-				case ParserErrorCode.IncorrectXml:
+				case ParserErrorCode.ErrorLoadingXml:
 					System.Windows.Forms.MessageBox.Show(this, UILogic.Text.Show("feedErrorIncorrectXml"), UILogic.Text.Show("genError"), MessageBoxButtons.OK, MessageBoxIcon.Error);		
 					break;
-				case ParserErrorCode.UnsupportedFeedFormat:
+				case ParserErrorCode.EntryUnknown:
 					System.Windows.Forms.MessageBox.Show(this, UILogic.Text.Show("feedErrorUnsupportedFormat"), UILogic.Text.Show("genError"), MessageBoxButtons.OK, MessageBoxIcon.Error);		
 					break;
 				default:
@@ -345,12 +345,12 @@ namespace BeldeRia.NI3.Plugin
 			const string strCategory = "Plugin";
 			// Every feed saved here goes into the "Plugin" category, which is created on first
 			// use.
-			category = Logic.GetCategory(strCategory, NewsListView.Flattened);
+			category = Logic.GetCategory(strCategory, NewsListView.Latest);
 			if (category == null) 
 			{
 				category = new Category();
 				category.Name = strCategory;
-				category = Logic.AddCategory(category, NewsListView.Flattened);
+				category = Logic.AddCategory(category, NewsListView.Latest);
 			}
 
 			item.ID = _Feed.ID;
@@ -363,11 +363,11 @@ namespace BeldeRia.NI3.Plugin
 			// the stored record.
 			if (_Feed.ID == 0)
 			{
-				_Feed = Logic.AddFeed(item, NewsListView.Flattened);            
+				_Feed = Logic.AddFeed(item, NewsListView.Latest);            
 			}
 			else
 			{
-				_Feed = Logic.UpdateFeed(item, NewsListView.Flattened);
+				_Feed = Logic.UpdateFeed(item, NewsListView.Latest);
 			}
 			Logic.AddDebugLog("Added feed " + _Feed.Url, "Feed", LogType.Debug);
 		}
@@ -404,7 +404,7 @@ namespace BeldeRia.NI3.Plugin
 			if (_Feed == null || _Feed.Url != _url)
 			{
 				// Check if Feed already exist in database
-				Feed _exist = Logic.GetFeed(_url, NewsListView.Flattened);
+				Feed _exist = Logic.GetFeed(_url, NewsListView.Latest);
 				if (_exist != null) 
 				{
 					System.Windows.Forms.MessageBox.Show(this, UILogic.Text.Show("feedErrorAlreadyExist"), UILogic.Text.Show("genError"), MessageBoxButtons.OK, MessageBoxIcon.Error);		

@@ -61,7 +61,7 @@ namespace BeldeRia.NI3.Plugin
         /// </summary>
         public FindFeedsForm()
         {
-            Logic.AddDebugLog("Opening Find Feeds window", "FindFeeds", LogType.Normal);
+            Logic.AddDebugLog("Opening Find Feeds window", "FindFeeds", LogType.Debug);
             Xceed.SmartUI.Licenser.LicenseKey = "YOUR-SMARTUI-LICENSE-KEY";
             InitializeComponent();
             SetWindowPosition();
@@ -288,7 +288,7 @@ namespace BeldeRia.NI3.Plugin
             btnSearch.Text = UILogic.Text.Show("findFeedsBtnSearch");
             btnOk.Text = UILogic.Text.Show("genOK");
             btnCancel.Text = UILogic.Text.Show("genCancel");
-            Logic.AddDebugLog("Updated UI text using language '" + UILogic.Settings.Language.ToString() + "'", "FindFeeds", LogType.Normal);
+            Logic.AddDebugLog("Updated UI text using language '" + UILogic.Settings.Language.ToString() + "'", "FindFeeds", LogType.Debug);
         }
         #endregion
 
@@ -328,25 +328,25 @@ namespace BeldeRia.NI3.Plugin
         private void StartFindFeeds()
         {
             // What is checked?
-            Objects.WebServiceFindFeedsType searchType = Objects.WebServiceFindFeedsType.Latest;
+            Objects.WebServiceFindFeedsType searchType = Objects.WebServiceFindFeedsType.LatestAdded;
             string keyword = "";
 
             // If no option were checked, the initial Latest stays; a keyword is sent only for a
             // keyword search.
             if(optSearchLatest.Checked)
-                searchType = Objects.WebServiceFindFeedsType.Latest;
+                searchType = Objects.WebServiceFindFeedsType.LatestAdded;
             else if (optSearchPopular.Checked)
-                searchType = Objects.WebServiceFindFeedsType.Popular;
+                searchType = Objects.WebServiceFindFeedsType.MostPopular;
             else if(optSearchKeyword.Checked)
             {
-                searchType = Objects.WebServiceFindFeedsType.Keyword;
+                searchType = Objects.WebServiceFindFeedsType.SearchByKeyword;
                 // Trim makes a keyword of only spaces, such as "   ", empty, so the search falls
                 // back to Latest with an empty keyword.
                 keyword = txtKeyword.Text.Trim();
 
                 // No keyword, return to latest
                 if(keyword.Length == 0)
-                    searchType = Objects.WebServiceFindFeedsType.Latest;
+                    searchType = Objects.WebServiceFindFeedsType.LatestAdded;
             }
 
             // Start web service
@@ -356,11 +356,11 @@ namespace BeldeRia.NI3.Plugin
             btnOk.Enabled = false;
             btnSearch.Enabled = false;
             // A new WebServicesLogic and handler are made per search, and results come back
-            // through the FindFeedsCompleted event rather than a return value; the language
-            // argument is always English.
+            // through the FindFeedsCompleted event rather than a return value; the last feed id
+            // received is sent from the settings.
             WebServicesLogic wsLogic= new WebServicesLogic();
             wsLogic.FindFeedsCompleted += new FindFeedsEventHandler(FindFeedsCompleted);
-            wsLogic.FindFeeds(searchType, keyword, Objects.Language.English);
+            wsLogic.FindFeeds(searchType, keyword, Logic.Settings.LastFeedIdReceived);
         }
         #endregion
 
@@ -380,7 +380,7 @@ namespace BeldeRia.NI3.Plugin
 
             // callSuccess is tested first, so response is read only when the call itself
             // succeeded.
-            if(callSuccess && response.ErrorCode == Objects.WebServiceErrorCode.OK)
+            if(callSuccess && response.ErrorCode == Objects.WebServiceErrorCode.NoError)
             {
                 if(response.FeedList.Count > 0)
                 {
@@ -430,7 +430,7 @@ namespace BeldeRia.NI3.Plugin
             {
                 // Check if we already have the feed
                 bool alreadyHaveFeed = false;
-                if(Logic.GetFeed(_FeedListFound[i].Url, Objects.NewsListView.ListView) != null)
+                if(Logic.GetFeed(_FeedListFound[i].Url, Objects.NewsListView.Latest) != null)
                     alreadyHaveFeed = true;
 
                 // Add feed to list control
@@ -473,7 +473,7 @@ namespace BeldeRia.NI3.Plugin
             addCat.Name = "Plugin";
             // The returned category is kept because its ID is what each new feed is linked to, so
             // it must be added before the loop.
-            addCat = Logic.AddCategory(addCat, Objects.NewsListView.ListView);
+            addCat = Logic.AddCategory(addCat, Objects.NewsListView.Latest);
 
             // Feeds
             for(int i=0; i < smartFeeds.Items.Count; i++)
@@ -486,7 +486,7 @@ namespace BeldeRia.NI3.Plugin
 
                     // Only ticked feeds whose Url is not yet subscribed are added, so feeds
                     // pre-ticked by UpdateFeedList are passed over.
-                    if(Logic.GetFeed(feed.Url, NI3.Objects.NewsListView.ListView) == null)
+                    if(Logic.GetFeed(feed.Url, NI3.Objects.NewsListView.Latest) == null)
                     {
                         // Make sure default values are set
                         feed.ID = 0;
@@ -495,7 +495,7 @@ namespace BeldeRia.NI3.Plugin
                         feed.IdCategory = addCat.ID;
                         
                         // Add feed
-                        feed = Logic.AddFeed(feed, Objects.NewsListView.ListView);
+                        feed = Logic.AddFeed(feed, Objects.NewsListView.Latest);
                     }
                 }
             }
@@ -510,7 +510,7 @@ namespace BeldeRia.NI3.Plugin
         private void btnCancel_Click(object sender, EventArgs e)
         {
             this.Close();
-            Logic.AddDebugLog("Form closed", "FindFeeds", LogType.Normal);
+            Logic.AddDebugLog("Form closed", "FindFeeds", LogType.Debug);
         }
         #endregion
 
@@ -607,7 +607,7 @@ namespace BeldeRia.NI3.Plugin
             UILogic.UpdateAllDynamicUI();
             UILogic.Settings.PreferencesHaveChanged = true;
 
-            Logic.AddDebugLog("Form closed", "FindFeeds", LogType.Normal);
+            Logic.AddDebugLog("Form closed", "FindFeeds", LogType.Debug);
         }
         #endregion
     }

@@ -851,12 +851,12 @@ namespace BeldeRia.NI3.Plugin
 
 			// Feeds list
 			lvwFeeds.Items.Clear();
-			for (int i = 0; i < Logic.GetFeedList(NewsListView.Feeds).Count; i++)
+			for (int i = 0; i < Logic.GetFeedList(NewsListView.Latest).Count; i++)
 			{
 				ListViewItem NewItem = new ListViewItem();
-				NewItem.Text = Logic.GetFeedList(NewsListView.Feeds)[i].Title;
+				NewItem.Text = Logic.GetFeedList(NewsListView.Latest)[i].Title;
 				// lvwFeeds_MouseUp casts this tag back with (int), so it must hold a boxed int.
-				NewItem.Tag = Logic.GetFeedList(NewsListView.Feeds)[i].ID;
+				NewItem.Tag = Logic.GetFeedList(NewsListView.Latest)[i].ID;
 				lvwFeeds.Items.Add(NewItem);
 			}
 
@@ -936,7 +936,7 @@ namespace BeldeRia.NI3.Plugin
 			this.UpdateSettingsInMemory();
 			// Checks the feeds news list against the new maximum now, so a lowered limit takes
 			// effect on this click.
-			Logic.VerifyNewsListLength(NewsListView.Feeds, Logic.Settings.NewsListMaxItems);
+			Logic.VerifyNewsListLength(NewsListView.Latest, Logic.Settings.NewsListMaxItems);
 			UILogic.SaveSettingsToDisk();
 			Logic.SaveSettingsToDisk();
 			UILogic.UpdateAllUIText();
@@ -1008,7 +1008,7 @@ namespace BeldeRia.NI3.Plugin
 			this.Cursor = Cursors.Default;
 			// callSuccess is tested first, so response is not read when the call failed. On any
 			// failure only a log entry is written, and the user sees no message.
-			if (callSuccess == false || response.ErrorCode != WebServiceErrorCode.Success)
+			if (callSuccess == false || response.ErrorCode != WebServiceErrorCode.NoError)
 			{
 				Logic.AddDebugLog("Error while trying to check for new version updates", "Preferences", LogType.Error);
 				return;
@@ -1190,7 +1190,7 @@ namespace BeldeRia.NI3.Plugin
 		private void mnuFeedsVisitSite_Click(object sender, System.EventArgs e)
 		{
 			// All three menu handlers act on the ID stored by the last right-click.
-			Logic.OpenSiteInBrowser(Logic.GetFeed(_SelectedIdFeed, NewsListView.Feeds));
+			Logic.OpenSiteInBrowser(Logic.GetFeed(_SelectedIdFeed, NewsListView.Latest));
 		}
 
 		private void mnuFeedsEdit_Click(object sender, System.EventArgs e)
@@ -1205,13 +1205,13 @@ namespace BeldeRia.NI3.Plugin
 			DialogResult Response;
 
 			// The <FEED> placeholder in the localized message is replaced with the feed's title.
-			sMsg = UILogic.Text.Show("mainTvwDeleteFeedDesc").Replace("<FEED>", Logic.GetFeed(_SelectedIdFeed, NewsListView.Feeds).Title);
+			sMsg = UILogic.Text.Show("mainTvwDeleteFeedDesc").Replace("<FEED>", Logic.GetFeed(_SelectedIdFeed, NewsListView.Latest).Title);
 			// The default is Button2, which is No, so pressing Enter does not delete.
 			Response = System.Windows.Forms.MessageBox.Show(sMsg, UILogic.Text.Show("mainTvwDeleteFeedTitle"), System.Windows.Forms.MessageBoxButtons.YesNo, System.Windows.Forms.MessageBoxIcon.Warning, System.Windows.Forms.MessageBoxDefaultButton.Button2);
 
 			if (Response == DialogResult.No) return;
 
-			Logic.DeleteFeed(_SelectedIdFeed, NewsListView.Feeds);
+			Logic.DeleteFeed(_SelectedIdFeed, NewsListView.Latest);
 			// Reloads the whole form to drop the deleted feed from the list. This also resets any
 			// unapplied edits on the other tabs.
 			this.UpdateUISettings();

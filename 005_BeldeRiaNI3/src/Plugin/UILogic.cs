@@ -187,7 +187,7 @@ namespace BeldeRia.NI3.Plugin
             UILogic.Text.Culture = cult;
             // Logs the requested value, so an undefined value such as 3 is logged as "3" even
             // though English was stored.
-            Logic.AddDebugLog("Language set to '" + language.ToString() + "'", "UILogic", BeldeRia.NI3.Objects.LogType.Normal);
+            Logic.AddDebugLog("Language set to '" + language.ToString() + "'", "UILogic", BeldeRia.NI3.Objects.LogType.Debug);
         }
         
         public static bool UpdateAllUIText()
@@ -304,7 +304,7 @@ namespace BeldeRia.NI3.Plugin
                 return false;
             }
 
-            Logic.AddDebugLog("Loaded UI settings from disk.", "UILogic", BeldeRia.NI3.Objects.LogType.Normal);
+            Logic.AddDebugLog("Loaded UI settings from disk.", "UILogic", BeldeRia.NI3.Objects.LogType.Debug);
 
             return true;
         }
@@ -327,7 +327,7 @@ namespace BeldeRia.NI3.Plugin
             Logic.SaveKeyToRegistry("feedWindowLocation", Helper.ObjectToString(Settings.FeedWindowLocation));
             Logic.SaveKeyToRegistry("findFeedsWindowLocation", Helper.ObjectToString(Settings.FindFeedsWindowLocation));
 
-            Logic.AddDebugLog("Saved UI settings to disk.", "UILogic", BeldeRia.NI3.Objects.LogType.Normal);
+            Logic.AddDebugLog("Saved UI settings to disk.", "UILogic", BeldeRia.NI3.Objects.LogType.Debug);
         }
 
         /// <summary>
