@@ -1,0 +1,92 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
+using System.Windows.Forms;
+
+namespace NI3.Tests
+{
+	/// <summary>
+	/// Starts stubs/NI3Server (the web service and relay stand-in) on a free local port, and a
+	/// folder of feed files served over HTTP on another.
+	/// </summary>
+	public sealed class TestServers : IDisposable
+	{
+		public readonly int ProxyPort = FreePort();
+		public readonly int FeedPort = FreePort();
+		public readonly string FeedFolder = Path.Combine(Path.GetTempPath(), "ni3-feeds-" + Guid.NewGuid().ToString("N"));
+		private readonly Process _Server;
+		private readonly HttpListener _Feeds = new HttpListener();
+
+		public TestServers()
+		{
+			Directory.CreateDirectory(FeedFolder);
+			_Feeds.Prefixes.Add("http://127.0.0.1:" + FeedPort + "/");
+			_Feeds.Start();
+			new Thread(ServeFeeds) { IsBackground = true }.Start();
+
+			_Server = Process.Start(new ProcessStartInfo("mono", "\"" + Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "NI3Server.exe") + "\" " + ProxyPort)
+				{ UseShellExecute = false, RedirectStandardOutput = true });
+			_Server.StandardOutput.ReadLine();
+			new Thread(() => _Server.StandardOutput.ReadToEnd()) { IsBackground = true }.Start();
+		}
+
+		public string FeedUrl(string file)
+		{
+			return "http://127.0.0.1:" + FeedPort + "/" + file;
+		}
+
+		private void ServeFeeds()
+		{
+			while (_Feeds.IsListening)
+			{
+				HttpListenerContext context;
+				try { context = _Feeds.GetContext(); }
+				catch (Exception) { return; }
+				string file = Path.Combine(FeedFolder, context.Request.Url.AbsolutePath.TrimStart('/'));
+				if (File.Exists(file))
+				{
+					byte[] body = File.ReadAllBytes(file);
+					context.Response.ContentType = "text/xml";
+					context.Response.OutputStream.Write(body, 0, body.Length);
+				}
+				else
+					context.Response.StatusCode = 404;
+				context.Response.Close();
+			}
+		}
+
+		public static int FreePort()
+		{
+			TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+			listener.Start();
+			int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+			listener.Stop();
+			return port;
+		}
+
+		/// <summary>
+		/// Runs the WinForms message loop of this thread until the condition holds.
+		/// </summary>
+		public static bool PumpUntil(Func<bool> condition, int seconds = 30)
+		{
+			DateTime end = DateTime.Now.AddSeconds(seconds);
+			while (!condition() && DateTime.Now < end)
+			{
+				Application.DoEvents();
+				Thread.Sleep(20);
+			}
+			return condition();
+		}
+
+		public void Dispose()
+		{
+			_Feeds.Close();
+			if (!_Server.HasExited)
+				_Server.Kill();
+			Directory.Delete(FeedFolder, true);
+		}
+	}
+}
