@@ -494,6 +494,8 @@ namespace BeldeRia.NI3.Plugin.MsgPlus
 			// The page sits in the per-user application data folder under the product name set in
 			// PluginInitialize, so that name must be set before this is called.
 			string sUserApp = BeldeRia.NI3.Client.Helper.GetUserApplicationDataPath() + "BeldeRia Technologies\\" + BeldeRia.NI3.Client.Logic.Settings.PRODUCT_NAME + "\\";
+			// The folder is made here too, since the first session writes the page before any save.
+			System.IO.Directory.CreateDirectory(sUserApp);
 			functionReturnValue = sUserApp + "news.html";
 			return functionReturnValue;
 		}

@@ -25,11 +25,12 @@ namespace NI3.Tests
 		}
 
 		[Fact]
-		public void PreferencesAndFindFeedsWindowsOpen()
+		public void EachWindowOpens()
 		{
 			UILogic.SetCurrentLanguage(AppLanguage.English);
 			Assert.True(UILogic.OpenPreferencesWindow());
 			Assert.True(UILogic.OpenFindFeedsWindow());
+			Assert.True(UILogic.OpenFeedWindow());
 			Assert.Contains(Application.OpenForms.Cast<Form>(), f => f.Text == "Preferences" && f.Visible);
 			Assert.Contains(Application.OpenForms.Cast<Form>(), f => f.Text == "Find Feeds" && f.Visible);
 		}

@@ -319,7 +319,7 @@ namespace BeldeRia.NI3.Plugin
 
 		private void PrepareNewFeed()
 		{
-			if (System.Windows.Forms.Clipboard.GetDataObject().GetDataPresent(System.Windows.Forms.DataFormats.Text))
+			if (System.Windows.Forms.Clipboard.GetDataObject() != null && System.Windows.Forms.Clipboard.GetDataObject().GetDataPresent(System.Windows.Forms.DataFormats.Text))
 			{
 				string contents = System.Windows.Forms.Clipboard.GetDataObject().GetData(System.Windows.Forms.DataFormats.Text).ToString();
 				if (contents.Length > ("http://").Length &&

@@ -1,0 +1,20 @@
+<?xml version="1.0" encoding="iso-8859-1"?>
+<!-- Turns the RSS 2.0 of the plug-in's news (Logic.GenerateAllNewsToRSS2) into the news page. -->
+<xsl:stylesheet version="1.0" xmlns:xsl="http://www.w3.org/1999/XSL/Transform">
+  <xsl:output method="html" encoding="iso-8859-1" />
+  <xsl:template match="/">
+    <html>
+      <head><title>Latest news</title></head>
+      <body>
+        <h1>Latest news</h1>
+        <xsl:for-each select="rss/channel/item">
+          <div class="news">
+            <h2><a href="{link}"><xsl:value-of select="title" /></a></h2>
+            <p class="date">Received <xsl:value-of select="normalize-space(pubDate)" /></p>
+            <div class="description"><xsl:value-of select="description" /></div>
+          </div>
+        </xsl:for-each>
+      </body>
+    </html>
+  </xsl:template>
+</xsl:stylesheet>
