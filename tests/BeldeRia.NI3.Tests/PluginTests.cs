@@ -31,7 +31,7 @@ namespace NI3.Tests
 		/// Clears what an earlier run left, records the plug-in folder as the installer does, and
 		/// starts the plug-in as the host does.
 		/// </summary>
-		public static Plugin StartFresh()
+		internal static Plugin StartFresh()
 		{
 			Registry.CurrentUser.DeleteSubKeyTree(RegistryPath, false);
 			if (Directory.Exists(UserFolder))
@@ -42,14 +42,25 @@ namespace NI3.Tests
 			return Start();
 		}
 
-		public static Plugin Start()
+		internal static Plugin Start()
 		{
 			Plugin plugin = new Plugin();
 			Assert.True(plugin.Initialize(3, "user@example.com", new MessengerAPI.MessengerClass()));
 			return plugin;
 		}
 
-		private static string[] FeedTitles()
+		/// <summary>
+		/// Uninitializes the plug-in, then stops the two timers Uninitialize leaves running, as the
+		/// host does when it unloads the plug-in.
+		/// </summary>
+		internal static void Stop(Plugin plugin)
+		{
+			plugin.Uninitialize();
+			TestServers.Field<Timer>(plugin, "_TimerCheckUpdate").Stop();
+			TestServers.Field<Timer>(plugin, "_TimerVerifyPreferencesChanged").Stop();
+		}
+
+		internal static string[] FeedTitles()
 		{
 			FeedCollection feeds = Logic.GetFeedList(NewsListView.Latest);
 			return Enumerable.Range(0, feeds.Count).Select(i => feeds[i].Title).ToArray();
@@ -68,7 +79,7 @@ namespace NI3.Tests
 			UILogic.Settings.FeedRefreshTimeInterval = 7;
 			Logic.Settings.ProxyPassword = "s3cret";
 			string guid = Logic.Settings.Guid;
-			plugin.Uninitialize();
+			Stop(plugin);
 			Assert.Empty(Logic.GetFeedList(NewsListView.Latest));
 
 			plugin = Start();
@@ -76,7 +87,7 @@ namespace NI3.Tests
 			Assert.Equal(7, UILogic.Settings.FeedRefreshTimeInterval);
 			Assert.Equal("s3cret", Logic.Settings.ProxyPassword);
 			Assert.Equal(guid, Logic.Settings.Guid);
-			plugin.Uninitialize();
+			Stop(plugin);
 		}
 
 		[Fact]
@@ -107,7 +118,7 @@ namespace NI3.Tests
 			Assert.Contains(Application.OpenForms.Cast<Form>(), f => f is FeedForm && f.Visible && f.Text == "Add a feed");
 			Assert.False(plugin.ParseCommand("/hello", "", null, ref result));
 			Assert.False(plugin.ParseCommand("xni3add", "", null, ref result));
-			plugin.Uninitialize();
+			Stop(plugin);
 		}
 
 		[Fact]
@@ -127,7 +138,7 @@ namespace NI3.Tests
 			string page = File.ReadAllText(UserFolder + "news.html");
 			Assert.Contains("<a href=\"http://a.example/held\">Held news</a>", page);
 			Assert.Contains("held content", page);
-			plugin.Uninitialize();
+			Stop(plugin);
 		}
 	}
 }

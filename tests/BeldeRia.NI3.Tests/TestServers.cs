@@ -3,6 +3,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
 
@@ -19,6 +20,7 @@ namespace NI3.Tests
 		public readonly string FeedFolder = Path.Combine(Path.GetTempPath(), "ni3-feeds-" + Guid.NewGuid().ToString("N"));
 		private readonly Process _Server;
 		private readonly HttpListener _Feeds = new HttpListener();
+		private readonly IWebProxy _DefaultProxy = WebRequest.DefaultWebProxy;
 
 		public TestServers()
 		{
@@ -81,8 +83,25 @@ namespace NI3.Tests
 			return condition();
 		}
 
+		/// <summary>
+		/// Reads a private field of a window or of the plug-in.
+		/// </summary>
+		public static T Field<T>(object target, string name)
+		{
+			return (T)target.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(target);
+		}
+
+		/// <summary>
+		/// Runs a window's event handler, as a click on that control does.
+		/// </summary>
+		public static void Click(object target, string handler)
+		{
+			target.GetType().GetMethod(handler, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(target, new object[] { null, EventArgs.Empty });
+		}
+
 		public void Dispose()
 		{
+			WebRequest.DefaultWebProxy = _DefaultProxy;
 			_Feeds.Close();
 			if (!_Server.HasExited)
 				_Server.Kill();
