@@ -2,6 +2,7 @@ using System;
 using System.Drawing;
 using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
 using System.Windows.Forms;
 using BeldeRia.NI3.Client;
 using BeldeRia.NI3.Objects;
@@ -114,9 +115,7 @@ namespace NI3.Tests
 
 			string html = File.ReadAllText(page);
 			Assert.Contains("<h1>Latest news</h1>", html);
-			Assert.Contains("<a href=\"http://n.example/Newer\">Newer</a>", html);
-			Assert.True(html.IndexOf("newer summary") < html.IndexOf("<a href=\"http://n.example/Older\">Older</a>"));
-			Assert.True(html.IndexOf(">Older<") < html.IndexOf("older body"));
+			Assert.Matches(new Regex("<a href=\"http://n.example/Newer\">Newer</a>.*newer summary.*<a href=\"http://n.example/Older\">Older</a>.*older body", RegexOptions.Singleline), html);
 		}
 
 		[Fact]

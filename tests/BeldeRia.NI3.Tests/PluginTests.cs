@@ -133,8 +133,14 @@ namespace NI3.Tests
 			Logic.AddNews(news, NewsListView.Latest);
 
 			string result = "";
-			// The page is written, then the desktop's browser is asked to open it, which this machine lacks.
-			Assert.Throws<Win32Exception>(() => plugin.ParseCommand("/xni3news", "", null, ref result));
+			// The page is written, then the desktop's browser is asked to open it, which a machine may lack.
+			try
+			{
+				Assert.True(plugin.ParseCommand("/xni3news", "", null, ref result));
+			}
+			catch (Win32Exception)
+			{
+			}
 			string page = File.ReadAllText(UserFolder + "news.html");
 			Assert.Contains("<a href=\"http://a.example/held\">Held news</a>", page);
 			Assert.Contains("held content", page);

@@ -6,6 +6,7 @@ using System.Net.Sockets;
 using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
+using BeldeRia.NI3.Client;
 
 namespace NI3.Tests
 {
@@ -33,6 +34,16 @@ namespace NI3.Tests
 				{ UseShellExecute = false, RedirectStandardOutput = true });
 			_Server.StandardOutput.ReadLine();
 			new Thread(() => _Server.StandardOutput.ReadToEnd()) { IsBackground = true }.Start();
+		}
+
+		/// <summary>
+		/// Points the plug-in's own proxy setting at the stand-in.
+		/// </summary>
+		public void UseAsProxy()
+		{
+			Logic.Settings.UseProxy = true;
+			Logic.Settings.ProxyAddress = "127.0.0.1";
+			Logic.Settings.ProxyPort = ProxyPort.ToString();
 		}
 
 		public string FeedUrl(string file)

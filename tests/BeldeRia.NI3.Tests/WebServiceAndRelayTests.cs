@@ -14,9 +14,7 @@ namespace NI3.Tests
 		{
 			_Servers = servers;
 			Logic.Clear();
-			Logic.Settings.UseProxy = true;
-			Logic.Settings.ProxyAddress = "127.0.0.1";
-			Logic.Settings.ProxyPort = servers.ProxyPort.ToString();
+			servers.UseAsProxy();
 			Logic.Settings.Guid = Helper.GenerateUniqueGuid();
 			Logic.Settings.NewsListMaxItems = 100;
 		}

@@ -23,24 +23,13 @@ namespace NI3.Tests
 			_Servers = servers;
 		}
 
-		private void UseStandInProxy()
-		{
-			Logic.Settings.UseProxy = true;
-			Logic.Settings.ProxyAddress = "127.0.0.1";
-			Logic.Settings.ProxyPort = _Servers.ProxyPort.ToString();
-		}
-
-		private static T Open<T>() where T : Form
-		{
-			return Application.OpenForms.OfType<T>().Last(f => f.Visible);
-		}
-
 		[Fact]
 		public void PreferencesApplyStoresTheControlsAndThePluginAppliesThemWithinASecond()
 		{
+			UILogic.CloseAllChildWindows();
 			Plugin plugin = PluginTests.StartFresh();
 			plugin.Configure();
-			PreferencesForm form = Open<PreferencesForm>();
+			PreferencesForm form = Application.OpenForms.OfType<PreferencesForm>().Single(f => f.Visible);
 			Assert.Equal(PluginTests.FeedTitles(), Field<ListView>(form, "lvwFeeds").Items.Cast<ListViewItem>().Select(i => i.Text));
 
 			Field<TextBox>(form, "txtFeedRefreshTimeInterval").Text = "";
@@ -74,7 +63,7 @@ namespace NI3.Tests
 			Click(form, "btnApply_Click");
 			Assert.Equal(AppLanguage.French, UILogic.Settings.Language);
 			Assert.Equal("Préférences", form.Text);
-			Assert.Equal("Trouver des fils", Open<FindFeedsForm>().Text);
+			Assert.All(Application.OpenForms.OfType<FindFeedsForm>(), f => Assert.Equal("Trouver des fils", f.Text));
 			UILogic.SetCurrentLanguage(AppLanguage.English);
 			UILogic.UpdateAllUIText();
 			UILogic.Settings.PreferencesHaveChanged = false;
@@ -85,7 +74,7 @@ namespace NI3.Tests
 		public void FeedWindowVerifiesTheUrlSavesTheFeedUnderPluginAndEditsItInPlace()
 		{
 			Logic.Clear();
-			UseStandInProxy();
+			_Servers.UseAsProxy();
 			File.WriteAllText(Path.Combine(_Servers.FeedFolder, "verify.xml"), "<rss version=\"2.0\"><channel><title>Verified feed</title><link>http://v.example/</link></channel></rss>");
 			FeedForm form = new FeedForm();
 			form.Show();
@@ -115,7 +104,7 @@ namespace NI3.Tests
 		public void FindFeedsListsEachSearchTicksSubscribedFeedsAndSubscribesTheTickedNewOnes()
 		{
 			Logic.Clear();
-			UseStandInProxy();
+			_Servers.UseAsProxy();
 			Feed subscribed = new Feed("http://www.debian.org/News/news");
 			subscribed.Title = "Debian";
 			subscribed.IdCategory = Logic.AddCategory(new Category(0, "Other"), NewsListView.Latest).ID;
