@@ -39,7 +39,11 @@ namespace NI3.Tests
 			RegistryKey key = Registry.CurrentUser.CreateSubKey(RegistryPath);
 			key.SetValue("", AppDomain.CurrentDomain.BaseDirectory.TrimEnd('/'));
 			key.SetValue("refreshFeedsOnStartup", "False");
-			return Start();
+			Plugin plugin = Start();
+			// The starter feeds are moved to a local port where nothing answers, so a refresh stays on this machine.
+			foreach (Feed feed in Logic.GetFeedList(NewsListView.Latest).AllValues)
+				feed.Url = "http://127.0.0.1:" + TestServers.FreePort() + "/" + feed.ID;
+			return plugin;
 		}
 
 		internal static Plugin Start()
