@@ -4,7 +4,8 @@
 // object, lists the plug-in's commands, and hands each typed line to the plug-in on the UI thread:
 // "/command argument" goes to ParseCommand, "configure" to Configure (the host's plug-in menu),
 // "quit" or the end of input to Uninitialize. What plug-in code throws on the loop is printed, and
-// the host goes on.
+// the host goes on; under Mono an exception thrown in a timer's tick leaves the message loop
+// instead of reaching Application.ThreadException, so the loop is run again until quit.
 //   mono PluginHost.exe [e-mail address]
 using System;
 using System.Threading;
@@ -43,7 +44,18 @@ namespace PluginHost
 			}
 
 			new Thread(ReadLines) { IsBackground = true }.Start();
-			Application.Run();
+			for (;;)
+			{
+				try
+				{
+					Application.Run();
+					return;
+				}
+				catch (Exception ex)
+				{
+					Report(ex);
+				}
+			}
 		}
 
 		static void ReadLines()
