@@ -11,7 +11,7 @@
           <div class="news">
             <h2><a href="{link}"><xsl:value-of select="title" /></a></h2>
             <p class="date">Reçue le <xsl:value-of select="normalize-space(pubDate)" /></p>
-            <div class="description"><xsl:value-of select="description" /></div>
+            <div class="description"><xsl:value-of select="description" disable-output-escaping="yes" /></div>
           </div>
         </xsl:for-each>
       </body>

@@ -100,22 +100,24 @@ namespace BeldeRia.NI3.Client
 			// Pre-created so a failed call still hands subscribers a non-null, empty response
 			// alongside callSuccess false.
 			ResponseCheckUpdate response = new ResponseCheckUpdate();
+			bool notified = false;
 			try
 			{
 				// EndInvoke rethrows any transport or SOAP fault from the background call here,
 				// which is why the completion is raised inside the try.
 				response = WebProxy.EndCheckUpdate(res);
-				// If no handler is subscribed, the event is null and this call throws; the catch
-				// below then logs it and calls the same null event again, which throws out of the
-				// callback thread.
-				CheckUpdateCompleted(true, response);
+				// A handler that throws is logged below and not told of a failure as well.
+				notified = true;
+				if (CheckUpdateCompleted != null)
+					CheckUpdateCompleted(true, response);
 			}
 			catch (Exception ex)
 			{
 				Logic.AddDebugLog("Error while receiving content of CheckUpdate: " + ex.Message, "WebServiceLogic", LogType.Error);
 				// Handlers run on the thread that completed the async call, not the caller's
 				// thread, so UI subscribers must marshal back themselves.
-				CheckUpdateCompleted(false, response);
+				if (!notified && CheckUpdateCompleted != null)
+					CheckUpdateCompleted(false, response);
 			}
 		}
 		#endregion
@@ -134,15 +136,19 @@ namespace BeldeRia.NI3.Client
 		{
 			// Same rule as CheckUpdate: an empty response is delivered on failure, never null.
 			ResponseFindFeeds response = new ResponseFindFeeds();
+			bool notified = false;
 			try
 			{
 				response = WebProxy.EndFindFeeds(res);
-				FindFeedsCompleted(true, response);
+				notified = true;
+				if (FindFeedsCompleted != null)
+					FindFeedsCompleted(true, response);
 			}
 			catch (Exception ex)
 			{
 				Logic.AddDebugLog("Error while receiving content of FindFeeds: " + ex.Message, "WebServiceLogic", LogType.Error);
-				FindFeedsCompleted(false, response);
+				if (!notified && FindFeedsCompleted != null)
+					FindFeedsCompleted(false, response);
 			}
 		}
 		#endregion

@@ -44,15 +44,18 @@ namespace BeldeRia.NI3.Client
         {
             string path;
             // The path is cut just after this folder name, so everything past it (company, product
-            // and version folders) is dropped. If the name is absent, IndexOf returns -1 and the
-            // cut keeps the first subKey.Length - 1 characters.
+            // and version folders) is dropped. Where the name is absent, the roaming application
+            // data folder itself is taken.
             string subKey = @"Application Data\";
 
             //get user application data path
             path = System.Windows.Forms.Application.UserAppDataPath;
 
             //cut version
-            path = path.Substring(0, path.IndexOf(subKey) + subKey.Length);
+            if (path.IndexOf(subKey) < 0)
+                path = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + "\\";
+            else
+                path = path.Substring(0, path.IndexOf(subKey) + subKey.Length);
 
             return path;
         }
@@ -177,11 +180,11 @@ namespace BeldeRia.NI3.Client
         {
             string checker = "";
 
-            //verify protocol
+            //verify protocol (a secure https:// address keeps its own)
             if (url.Length > 7)
             {
                 checker = url.Substring(0, 7);
-                if (checker.ToLower() != "http://")
+                if (checker.ToLower() != "http://" && !url.ToLower().StartsWith("https://"))
                 {
                     url = "http://" + url;
                 }
@@ -260,7 +263,7 @@ namespace BeldeRia.NI3.Client
 
             oldValue = GetCaseInsensitiveSearch(oldValue);
             // newValue is still a Regex replacement pattern, so '$' in it is interpreted. oldValue
-            // is not escaped here, so metacharacters in it act as regex syntax.
+            // is matched as plain text.
             result = Regex.Replace(expression, oldValue, newValue);
 
             return result;
@@ -283,11 +286,11 @@ namespace BeldeRia.NI3.Client
                 charLower = Char.ToLower(charOriginal);
                 charUpper = Char.ToUpper(charOriginal);
 
-                // Characters without case, such as digits, are copied as they are. Others become a
-                // two-letter class. Example: "Ab1" becomes "[aA][bB]1".
+                // Characters without case, such as digits, are copied escaped. Others become a
+                // two-letter class. Example: "Ab1." becomes "[aA][bB]1\.".
                 if (charUpper == charLower)
                 {
-                    result = result + charOriginal;
+                    result = result + Regex.Escape(charOriginal.ToString());
                 }
                 else
                 {

@@ -73,6 +73,11 @@ namespace BeldeRia.NI3.Client
             {
                 resultBool = false;
             }
+            finally
+            {
+                if (regKey != null)
+                    regKey.Close();
+            }
 
             return resultBool;
         }
@@ -95,7 +100,12 @@ namespace BeldeRia.NI3.Client
             }
             catch
             {
-                resultString = "";
+                resultString = defaultValue;
+            }
+            finally
+            {
+                if (regKey != null)
+                    regKey.Close();
             }
 
             return resultString;
@@ -516,6 +526,7 @@ namespace BeldeRia.NI3.Client
         private static News LoadNodeNews(XmlNode newsNode, NewsListView view)
         {
             News tempNews = new News();
+            Feed tempFeed = null;
 
             foreach (XmlNode node in newsNode.ChildNodes)
             {
@@ -558,7 +569,12 @@ namespace BeldeRia.NI3.Client
                         break;
 
                     case "feed":
-                        tempNews.IdFeed = GetFeed(node.InnerText, view).ID;
+                        // news of a feed that was not loaded keeps IdFeed 0 and is left out below
+                        tempFeed = GetFeed(node.InnerText, view);
+                        if (tempFeed != null)
+                        {
+                            tempNews.IdFeed = tempFeed.ID;
+                        }
                         break;
                 }
             }
@@ -770,7 +786,7 @@ namespace BeldeRia.NI3.Client
             }
             catch (Exception ex)
             {
-                AddDebugLog("Error while updating feed '" + updateFeed.Title + "' to list " + view.ToString() + ": " + ex.Message, "Logic", LogType.Error);
+                AddDebugLog("Error while updating feed '" + updatedFeed.Title + "' to list " + view.ToString() + ": " + ex.Message, "Logic", LogType.Error);
             }
 
             return updateFeed;
@@ -896,7 +912,7 @@ namespace BeldeRia.NI3.Client
             }
             catch (Exception ex)
             {
-                Logic.AddDebugLog("Error while updating category '" + updateCategory.Name + "' to list " + view.ToString() + ": " + ex.Message, "Logic", LogType.Error);
+                Logic.AddDebugLog("Error while updating category '" + updatedCategory.Name + "' to list " + view.ToString() + ": " + ex.Message, "Logic", LogType.Error);
             }
 
             return updateCategory;
@@ -1444,6 +1460,10 @@ namespace BeldeRia.NI3.Client
                 {
                     rssXmlDocument.Save(outputFile);
                 }
+                else
+                {
+                    return false;
+                }
             }
             catch (Exception ex)
             {
@@ -1585,7 +1605,8 @@ namespace BeldeRia.NI3.Client
                 }
 
                 htmlContent = htmlContent.Replace("<META http-equiv=\"Content-Type\" content=\"text/html; charset=utf-16\">", "");
-                htmlContent = System.Web.HttpUtility.HtmlDecode(htmlContent);
+                // The page is saved as the XSL wrote it: decoding it again would turn the feeds'
+                // escaped text into live markup. The XSL marks where a news text is markup.
                 if (Helper.SaveTextFile(outputFile, htmlContent, false) == false)
                 {
                     throw new Exception("Could not save HTML file to disk.");

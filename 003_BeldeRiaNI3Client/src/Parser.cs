@@ -159,8 +159,7 @@ namespace BeldeRia.NI3.Client
 				{
 					_LastErrorCode = ParserErrorCode.URLEmpty;
 					_LastErrorMessage = "URL is empty";
-					// In this path, and when the request cannot be started, GetContentCompleted is
-					// never raised, so listeners waiting on the event get no callback.
+					// In this path GetContentCompleted is not raised.
 					return;
 				}
 
@@ -179,6 +178,12 @@ namespace BeldeRia.NI3.Client
 				// save error code
 				_LastErrorCode = ParserErrorCode.ErrorDownloading;
 				_LastErrorMessage = e.Message;
+
+				// fire callback, since a request that cannot be started never calls back
+				ResponseParserGetContent response = new ResponseParserGetContent();
+				response.Parser = this;
+				if (GetContentCompleted != null)
+					GetContentCompleted(false, response);
 			}
 		}
 
@@ -191,6 +196,7 @@ namespace BeldeRia.NI3.Client
 			ResponseParserGetContent response = new ResponseParserGetContent();
 			WebResponse webResponse = null;
 			Stream stream = null;
+			bool notified = false;
 			
 			try
 			{
@@ -206,16 +212,23 @@ namespace BeldeRia.NI3.Client
 				LoadContent(stream);
 
 				// fire callback
-				GetContentCompleted(true, response);
+				notified = true;
+				if (GetContentCompleted != null)
+					GetContentCompleted(true, response);
 			}
 			catch (Exception e)
 			{
+				// a handler's own exception is no download error, and it has had its callback
+				if (notified)
+					return;
+
 				// save error code
 				_LastErrorCode = ParserErrorCode.ErrorDownloading;
 				_LastErrorMessage = e.Message;
 
 				// fire callback
-				GetContentCompleted(false, response);
+				if (GetContentCompleted != null)
+					GetContentCompleted(false, response);
 			}
 			finally
 			{
@@ -439,10 +452,9 @@ namespace BeldeRia.NI3.Client
                     {
                         // atom has multiple links (alternate, enclosure), find the alternate
                         index = 1;
-                        // An Atom link without a "type" attribute makes GetNamedItem return null
-                        // and throws, ending the rest of feed-info extraction. Links are walked in
-                        // document order until the first "text/html" one.
-                        while (node != null && node.Attributes.GetNamedItem("type").Value != "text/html")
+                        // Links are walked in document order until the first "text/html" one or the
+                        // first one without a "type" attribute.
+                        while (node != null && node.Attributes.GetNamedItem("type") != null && node.Attributes.GetNamedItem("type").Value != "text/html")
                             node = document.GetElementsByTagName(toFind[4]).Item(index++);
                         if (node != null)
                             _Feed.SiteUrl = node.Attributes.GetNamedItem("href").Value;
@@ -508,9 +520,8 @@ namespace BeldeRia.NI3.Client
                     {
                         // atom has multiple links (alternate, enclosure), find the alternate
                         index = 1;
-                        // The same "type" attribute rule applies as for the feed link. A missing
-                        // type throws, and the whole item is dropped.
-                        while (node != null && node.Attributes.GetNamedItem("type").Value != "text/html")
+                        // The same "type" attribute rule applies as for the feed link.
+                        while (node != null && node.Attributes.GetNamedItem("type") != null && node.Attributes.GetNamedItem("type").Value != "text/html")
                             node = document.GetElementsByTagName(toFind[1]).Item(index++);
                         if (node != null)
                             news.Link = node.Attributes.GetNamedItem("href").Value;

@@ -117,11 +117,11 @@ namespace BeldeRia.NI3.Client
 			Parser parser = null;
 			Feed feed = null;
 
-			// At most MaxNumberThreads parses are in flight. The read, increment and queue removal
-			// are separate locked steps, not one atomic operation.
+			// At most MaxNumberThreads parses are in flight. Only this tick adds to the count, so
+			// the read and the atomic increment need no common lock.
 			if (_CurrentFeedList.Count > 0 && _CurrentNumberThreads < MaxNumberThreads)
 			{
-				_CurrentNumberThreads = _CurrentNumberThreads + 1;
+				System.Threading.Interlocked.Increment(ref _CurrentNumberThreadsVal);
 			
 				feed = _CurrentFeedList[0];
 				// FeedStarted must have a subscriber, or this throws on the UI thread.
@@ -151,88 +151,90 @@ namespace BeldeRia.NI3.Client
 
             // update
             tempFeed = Logic.GetFeed(Helper.UrlWithoutMyRssCache(response.Parser.Url), NewsListView.Latest);
-            // GetFeed's result is used before the null check below, so an unknown url throws here.
-            tempFeed.DateLastParsed = DateTime.Now;
+            // A feed that left the list while it was parsed has nothing to update; its parse
+            // still ends below.
+            if (tempFeed != null)
+            {
+                tempFeed.DateLastParsed = DateTime.Now;
 
-            feed = response.Parser.Feed;
-			if (callSuccess && feed != null && tempFeed != null && response.Parser.LastErrorCode == ParserErrorCode.NoError)
-			{
-				// Items are processed from last to first, so the first item in the feed is added
-				// last.
-				for (int i=feed.NewsList.Count-1; i>-1; i--)
+                feed = response.Parser.Feed;
+				if (callSuccess && feed != null && tempFeed != null && response.Parser.LastErrorCode == ParserErrorCode.NoError)
 				{
-					// verify properties
-					news = feed.NewsList[i];
+					// Items are processed from last to first, so the first item in the feed is added
+					// last.
+					for (int i=feed.NewsList.Count-1; i>-1; i--)
+					{
+						// verify properties
+						news = feed.NewsList[i];
 
-                    // abort if we get error strings
-                    if (news.Title == ERROR_RSSCACHE_ACCESSING)
-                    {
-                        tempFeed.LastErrorCode = ParserErrorCode.ErrorDownloading;
-                        noErrors = false;
-                        break;
-                    }
-                    else if (news.Title == ERROR_RSSCACHE_FORMAT)
-                    {
-                        tempFeed.LastErrorCode = ParserErrorCode.EntryUnknown;
-                        noErrors = false;
-                        break;
-                    }
-                    else if (news.Title == ERROR_RSSCACHE_SERVICE)
-                    {
-                        tempFeed.LastErrorCode = ParserErrorCode.ErrorDownloading;
-                        noErrors = false;
-                        break;
-                    }
+                        // abort if we get error strings
+                        if (news.Title == ERROR_RSSCACHE_ACCESSING)
+                        {
+                            tempFeed.LastErrorCode = ParserErrorCode.ErrorDownloading;
+                            noErrors = false;
+                            break;
+                        }
+                        else if (news.Title == ERROR_RSSCACHE_FORMAT)
+                        {
+                            tempFeed.LastErrorCode = ParserErrorCode.EntryUnknown;
+                            noErrors = false;
+                            break;
+                        }
+                        else if (news.Title == ERROR_RSSCACHE_SERVICE)
+                        {
+                            tempFeed.LastErrorCode = ParserErrorCode.ErrorDownloading;
+                            noErrors = false;
+                            break;
+                        }
 
-					// save news
-					news.IdFeed = tempFeed.ID;
-					news = Logic.AddNews(news, NewsListView.Latest);
+						// save news
+						news.IdFeed = tempFeed.ID;
+						news = Logic.AddNews(news, NewsListView.Latest);
 
-					tempFeed.NewsList.Add(news);
-					// The list is trimmed after each added item, so it never grows past
-					// NewsListMaxItems during a parse.
-					Logic.VerifyNewsListLength(NewsListView.Latest, Logic.Settings.NewsListMaxItems);
+						tempFeed.NewsList.Add(news);
+						// The list is trimmed after each added item, so it never grows past
+						// NewsListMaxItems during a parse.
+						Logic.VerifyNewsListLength(NewsListView.Latest, Logic.Settings.NewsListMaxItems);
 					
-					TotalNewsFound++;
-                    noErrors = true;
+						System.Threading.Interlocked.Increment(ref TotalNewsFound);
+                        noErrors = true;
+					}
 				}
-			}
-			else
-			{
-				// save last error code
-				tempFeed.LastErrorCode = response.Parser.LastErrorCode;
-                noErrors = false;
-            }
+				else
+				{
+					// save last error code
+					tempFeed.LastErrorCode = response.Parser.LastErrorCode;
+                    noErrors = false;
+                }
 
-            // An empty feed with no errors is still treated as success, and feed info is copied
-            // from it.
-            if (noErrors)
-            {
-                // save feed info if some are not saved yet
-                tempFeed.SiteUrl = feed.SiteUrl;
-                tempFeed.Language = feed.Language;
-                tempFeed.Description = feed.Description;
-                tempFeed.Email = feed.Email;
+                // An empty feed with no errors is still treated as success, and feed info is copied
+                // from it.
+                if (noErrors)
+                {
+                    // save feed info if some are not saved yet
+                    tempFeed.SiteUrl = feed.SiteUrl;
+                    tempFeed.Language = feed.Language;
+                    tempFeed.Description = feed.Description;
+                    tempFeed.Email = feed.Email;
 
-                // status
-                tempFeed.Status = FeedStatus.Idle;
-                tempFeed.LastErrorCode = ParserErrorCode.NoError;
-                tempFeed.TotalErrors = 0;
-            }
-            else
-            {
-                // status
-                tempFeed.Status = FeedStatus.ErrorServer;
-                tempFeed.TotalErrors++;
-            }
+                    // status
+                    tempFeed.Status = FeedStatus.Idle;
+                    tempFeed.LastErrorCode = ParserErrorCode.NoError;
+                    tempFeed.TotalErrors = 0;
+                }
+                else
+                {
+                    // status
+                    tempFeed.Status = FeedStatus.ErrorServer;
+                    tempFeed.TotalErrors++;
+                }
 
-			FeedParsed(noErrors, tempFeed);
+				FeedParsed(noErrors, tempFeed);
+            }
 			Logic.AddDebugLog("Parsing done url " + response.Parser.Url, "ParserManager", LogType.Debug);
 			// The decrement must come before the completion check, or the last finishing parse
-			// would never see zero.
-			_CurrentNumberThreads = _CurrentNumberThreads - 1;
-
-			if (_CurrentFeedList.Count == 0 && _CurrentNumberThreads == 0)
+			// would never see zero. It is atomic, so only one finishing parse sees zero.
+			if (System.Threading.Interlocked.Decrement(ref _CurrentNumberThreadsVal) == 0 && _CurrentFeedList.Count == 0)
 			{
 				// The timer is disabled from a thread-pool thread, and ManagerCompleted must have
 				// a subscriber.
@@ -249,8 +251,8 @@ namespace BeldeRia.NI3.Client
 			TotalNewsFound = 0;
 			tmrParse.Enabled = true;
 			tmrParse.Interval = 500;
-			// Each call adds another Tick handler, so calling this again makes one tick start
-			// several parses.
+			// The handler is taken off first, so calling this again does not add a second one.
+			tmrParse.Tick -= new EventHandler(tmrParse_Tick);
 			tmrParse.Tick += new EventHandler(tmrParse_Tick);
 
 			Logic.AddDebugLog("Tick", "ParserManager", LogType.Debug);

@@ -34,6 +34,7 @@ namespace NI3.Tests
 		{
 			Assert.Equal("http://a.example", Helper.VerifyHttpUrl("a.example"));
 			Assert.Equal("HTTP://a.example", Helper.VerifyHttpUrl("HTTP://a.example"));
+			Assert.Equal("https://a.example", Helper.VerifyHttpUrl("https://a.example"));
 			Assert.Equal("a.b.cd", Helper.VerifyHttpUrl("a.b.cd"));
 
 			Assert.Equal("Hello There and There", Helper.InsensitiveCaseReplace("Hello World and wORLD", "world", "There"));

@@ -116,6 +116,13 @@ namespace NI3.Tests
 			string html = File.ReadAllText(page);
 			Assert.Contains("<h1>Latest news</h1>", html);
 			Assert.Matches(new Regex("<a href=\"http://n.example/Newer\">Newer</a>.*newer summary.*<a href=\"http://n.example/Older\">Older</a>.*older body", RegexOptions.Singleline), html);
+
+			// A title is text, a description is markup in which escaped text stays text.
+			AddNews(feed, "Talk on <script>", "<p>Real <b>bold</b></p> and &lt;i&gt;");
+			Assert.True(Logic.SaveAllNewsToHtml(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "xsl", "rss2_en.xsl"), page));
+			html = File.ReadAllText(page);
+			Assert.Contains("Talk on &lt;script&gt;</a>", html);
+			Assert.Contains("<p>Real <b>bold</b></p> and &lt;i&gt;", html);
 		}
 
 		[Fact]

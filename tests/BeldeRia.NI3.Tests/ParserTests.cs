@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Threading;
 using BeldeRia.NI3.Client;
 using BeldeRia.NI3.Objects;
 using Xunit;
@@ -53,6 +54,11 @@ namespace NI3.Tests
 			Assert.Equal(new[] { "A1", "http://a.example/1", "A1 body", "A1 sum", "Bob" }, new[] { item.Title, item.Link, item.Content, item.Summary, item.Author });
 			Assert.Equal(DateTime.Parse("2026-06-01T10:00:00Z"), item.DatePublished);
 
+			atom = Parse("untyped.xml", "<feed xmlns=\"http://www.w3.org/2005/Atom\"><title>U</title><link href=\"http://u.example/\"/>"
+				+ "<entry><title>U1</title><link href=\"http://u.example/1\"/></entry></feed>");
+			Assert.Equal("http://u.example/", atom.Feed.SiteUrl);
+			Assert.Equal("http://u.example/1", Single(atom).Link);
+
 			Parser rdf = Parse("rdf.xml", "<rdf:RDF xmlns:rdf=\"http://www.w3.org/1999/02/22-rdf-syntax-ns#\" xmlns=\"http://purl.org/rss/1.0/\" xmlns:dc=\"http://purl.org/dc/elements/1.1/\">"
 				+ "<channel rdf:about=\"http://d.example/\"><title>D</title><link>http://d.example/</link><description>D desc</description></channel>"
 				+ "<item rdf:about=\"http://d.example/1\"><title>D1</title><link>http://d.example/1</link><description>D1 body</description><dc:date>2026-06-01T10:00:00Z</dc:date><author>Eve</author></item></rdf:RDF>");
@@ -76,6 +82,30 @@ namespace NI3.Tests
 
 			Assert.Equal(ParserErrorCode.ErrorLoadingXml, Parse("text.xml", "this is not XML").LastErrorCode);
 			Assert.Equal(ParserErrorCode.EntryUnknown, Parse("page.xml", "<html><body>a page</body></html>").LastErrorCode);
+		}
+
+		[Fact]
+		public void BeginGetContentCallsBackOnceEvenWhenTheHandlerThrowsOrTheRequestCannotStart()
+		{
+			File.WriteAllText(Path.Combine(_Servers.FeedFolder, "once.xml"), "<rss version=\"2.0\"><channel><title>O</title></channel></rss>");
+			Parser parser = new Parser();
+			parser.Url = _Servers.FeedUrl("once.xml");
+			int calls = 0;
+			parser.GetContentCompleted += (ok, response) => { Interlocked.Increment(ref calls); throw new InvalidOperationException("handler"); };
+			parser.BeginGetContent();
+			Assert.True(SpinWait.SpinUntil(() => calls > 0, 20000));
+			Thread.Sleep(500);
+			Assert.Equal(1, calls);
+			Assert.Equal(ParserErrorCode.NoError, parser.LastErrorCode);
+
+			new Parser { Url = _Servers.FeedUrl("once.xml") }.BeginGetContent();
+			parser = new Parser();
+			parser.Url = "feed://o.example/rss";
+			bool? success = null;
+			parser.GetContentCompleted += (ok, response) => success = ok;
+			parser.BeginGetContent();
+			Assert.False(success);
+			Assert.Equal(ParserErrorCode.ErrorDownloading, parser.LastErrorCode);
 		}
 	}
 }

@@ -74,6 +74,7 @@ namespace NI3.Tests
 		public void FirstStartImportsTheStarterSubscriptionsAndTheNextStartFindsFeedsAndSettingsAgain()
 		{
 			Plugin plugin = StartFresh();
+			Assert.StartsWith(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), UserFolder);
 			Assert.Equal(new[] { "Debian news", "GNOME planet" }, FeedTitles());
 			Assert.Equal("Plugin", Logic.GetCategory(Logic.GetFeedList(NewsListView.Latest)[0].IdCategory, NewsListView.Latest).Name);
 			Assert.False(Logic.Settings.FirstTimeRun);

@@ -1,4 +1,6 @@
+using System;
 using System.IO;
+using System.Linq;
 using System.Threading;
 using BeldeRia.NI3.Client;
 using BeldeRia.NI3.Objects;
@@ -59,6 +61,23 @@ namespace NI3.Tests
 			Assert.Equal("http://blog.python.org/feeds/posts/default", result.FeedList[0].Url);
 		}
 
+		[Fact]
+		public void EachCallTellsItsHandlerOnceAndNeedsNone()
+		{
+			Logic.Settings.EnableLogs = true;
+			new WebServicesLogic().CheckUpdate("NI3PMP", "3.0b4");
+			new WebServicesLogic().FindFeeds(WebServiceFindFeedsType.MostPopular, "", 0);
+			int calls = 0;
+			WebServicesLogic ws = new WebServicesLogic();
+			ws.CheckUpdateCompleted += (ok, response) => { Interlocked.Increment(ref calls); throw new InvalidOperationException("handler"); };
+			ws.FindFeedsCompleted += (ok, response) => { Interlocked.Increment(ref calls); throw new InvalidOperationException("handler"); };
+			ws.CheckUpdate("NI3PMP", "3.0b4");
+			ws.FindFeeds(WebServiceFindFeedsType.MostPopular, "", 0);
+
+			Assert.True(SpinWait.SpinUntil(() => Logic.LogList.AllValues.Count(l => l.Description.EndsWith(": handler")) == 2, 20000));
+			Assert.Equal(2, calls);
+		}
+
 		private const string Rss = "<?xml version=\"1.0\"?><rss version=\"2.0\"><channel><title>A</title>{0}</channel></rss>";
 
 		private static string Item(string title)
@@ -66,7 +85,7 @@ namespace NI3.Tests
 			return "<item><title>" + title + "</title><link>http://a.example/" + title + "</link></item>";
 		}
 
-		private int Refresh()
+		private int Refresh(FeedCollection feeds = null)
 		{
 			ParserManager manager = new ParserManager();
 			bool completed = false;
@@ -74,7 +93,7 @@ namespace NI3.Tests
 			manager.FeedStarted += (ok, feed) => { };
 			manager.FeedParsed += (ok, feed) => { };
 			manager.ManagerCompleted += ok => completed = true;
-			manager.AddFeedList(Logic.GetFeedList(NewsListView.Latest));
+			manager.AddFeedList(feeds ?? Logic.GetFeedList(NewsListView.Latest));
 			manager.StartParsingFeeds();
 			Assert.True(TestServers.PumpUntil(() => completed));
 			return manager.TotalNewsFound;
@@ -87,7 +106,8 @@ namespace NI3.Tests
 			File.WriteAllText(Path.Combine(_Servers.FeedFolder, "b.xml"),
 				"<feed xmlns=\"http://www.w3.org/2005/Atom\"><title>B</title><entry><title>B1</title><link type=\"text/html\" href=\"http://b.example/1\"/></entry></feed>");
 			Category category = Logic.AddCategory(new Category(0, "Plugin"), NewsListView.Latest);
-			foreach (string url in new[] { _Servers.FeedUrl("a.xml"), _Servers.FeedUrl("b.xml"), "http://127.0.0.1:" + TestServers.FreePort() + "/none.xml" })
+			foreach (string url in new[] { _Servers.FeedUrl("a.xml"), _Servers.FeedUrl("b.xml"), "http://127.0.0.1:" + TestServers.FreePort() + "/none.xml",
+				"https://127.0.0.1:" + TestServers.FreePort() + "/secure.xml", "feed://127.0.0.1/scheme.xml" })
 			{
 				Feed feed = new Feed(url);
 				feed.Title = url;
@@ -107,6 +127,12 @@ namespace NI3.Tests
 			Assert.Equal(FeedStatus.ErrorServer, unreachable.Status);
 			Assert.Equal(ParserErrorCode.ErrorDownloading, unreachable.LastErrorCode);
 			Assert.Equal(FeedStatus.Idle, Logic.GetFeedList(NewsListView.Latest)[0].Status);
+			Assert.Equal(FeedStatus.ErrorServer, Logic.GetFeedList(NewsListView.Latest)[3].Status);
+
+			// A feed that left the list while it was parsed still ends the refresh.
+			FeedCollection gone = new FeedCollection();
+			gone.Add(new Feed(_Servers.FeedUrl("a.xml") + "?gone"));
+			Assert.Equal(0, Refresh(gone));
 		}
 	}
 }
