@@ -73,14 +73,13 @@ namespace BeldeRia.NI3.Objects
         }
 
         /// <summary>
-        /// Asks for a string array of the stored values; the values are Category objects, so this
-        /// array conversion fails at run time.
+        /// Each stored Category as its text (its Name).
         /// </summary>
         public string[] AllStringValues
         {
             get
             {
-                return (String[])BaseGetAllValues(Type.GetType("System.String"));
+                return Array.ConvertAll<Object, String>(BaseGetAllValues(), Convert.ToString);
             }
         }
 

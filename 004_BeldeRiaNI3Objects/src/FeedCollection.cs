@@ -72,13 +72,13 @@ namespace BeldeRia.NI3.Objects
 		}
 
 		/// <summary>
-		/// The values are Feed objects, so asking for a string array fails at run time.
+		/// Each stored Feed as its text (its Title).
 		/// </summary>
 		public String [] AllStringValues
 		{
 			get
 			{
-				return (String []) BaseGetAllValues(Type.GetType("System.String"));
+				return Array.ConvertAll<Object, String>(BaseGetAllValues(), Convert.ToString);
 			}
 		}
 

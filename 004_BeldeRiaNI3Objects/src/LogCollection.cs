@@ -68,13 +68,13 @@ namespace BeldeRia.NI3.Objects
 		}
 
 		/// <summary>
-		/// The values are Log objects, so this string array conversion fails at run time.
+		/// Each stored Log as its text (its Description).
 		/// </summary>
 		public String [] AllStringValues
 		{
 			get
 			{
-				return (String []) BaseGetAllValues(Type.GetType("System.String"));
+				return Array.ConvertAll<Object, String>(BaseGetAllValues(), Convert.ToString);
 			}
 		}
 

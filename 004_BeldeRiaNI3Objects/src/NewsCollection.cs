@@ -67,13 +67,13 @@ namespace BeldeRia.NI3.Objects
 		}
 
 		/// <summary>
-		/// The values are News objects, so this string array conversion fails at run time.
+		/// Each stored News as its text (its Title).
 		/// </summary>
 		public String [] AllStringValues
 		{
 			get
 			{
-				return (String []) BaseGetAllValues(Type.GetType("System.String"));
+				return Array.ConvertAll<Object, String>(BaseGetAllValues(), Convert.ToString);
 			}
 		}
 

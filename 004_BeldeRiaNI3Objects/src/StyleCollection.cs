@@ -67,13 +67,13 @@ namespace BeldeRia.NI3.Objects
 		}
 
 		/// <summary>
-		/// The values are Style objects, so this string array conversion fails at run time.
+		/// Each stored Style as its text (its NameEn).
 		/// </summary>
 		public String [] AllStringValues
 		{
 			get
 			{
-				return (String []) BaseGetAllValues(Type.GetType("System.String"));
+				return Array.ConvertAll<Object, String>(BaseGetAllValues(), Convert.ToString);
 			}
 		}
 

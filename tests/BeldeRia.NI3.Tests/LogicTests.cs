@@ -126,6 +126,26 @@ namespace NI3.Tests
 		}
 
 		[Fact]
+		public void EachCollectionListsItsValuesAsText()
+		{
+			CategoryCollection categories = new CategoryCollection();
+			categories.Add(new Category(1, "Category"));
+			FeedCollection feeds = new FeedCollection();
+			Feed feed = new Feed("http://f.example");
+			feed.Title = "Feed";
+			feeds.Add(feed);
+			NewsCollection news = new NewsCollection();
+			news.Add(new News { Title = "News" });
+			LogCollection logs = new LogCollection();
+			logs.Add(new Log(1, "Log", DateTime.Now, "Test", LogType.Debug));
+			StyleCollection styles = new StyleCollection();
+			styles.Add(new Style { NameEn = "Style" });
+
+			Assert.Equal(new[] { "Category", "Feed", "News", "Log", "Style" },
+				new[] { categories.AllStringValues, feeds.AllStringValues, news.AllStringValues, logs.AllStringValues, styles.AllStringValues }.Select(v => Assert.Single(v)));
+		}
+
+		[Fact]
 		public void LogsAreKeptOnlyWhileOnAndAppendedToTheDebugFileWhileSaving()
 		{
 			Logic.AddDebugLog("unseen", "Test", LogType.Debug);
