@@ -32,6 +32,12 @@ namespace Xceed.SmartUI.Controls.CheckedListBox
 		public CheckedListBoxItem SelectedItem
 		{
 			get { return SelectedItems.Count > 0 ? SelectedItems[0] as CheckedListBoxItem : null; }
+			set
+			{
+				SelectedItems.Clear();
+				if (value != null)
+					value.Selected = true;
+			}
 		}
 
 		public ListViewItem GetItemAtPoint(Point point)

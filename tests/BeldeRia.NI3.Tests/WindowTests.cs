@@ -76,6 +76,9 @@ namespace NI3.Tests
 			Logic.Clear();
 			_Servers.UseAsProxy();
 			File.WriteAllText(Path.Combine(_Servers.FeedFolder, "verify.xml"), "<rss version=\"2.0\"><channel><title>Verified feed</title><link>http://v.example/</link></channel></rss>");
+			File.WriteAllText(Path.Combine(_Servers.FeedFolder, "moved.xml"), "<rss version=\"2.0\"><channel><title>Moved feed</title><link>http://w.example/</link></channel></rss>");
+			// The verify's answer comes on a worker thread; a control changed there throws.
+			Control.CheckForIllegalCrossThreadCalls = true;
 			FeedForm form = new FeedForm();
 			form.Show();
 			Field<TextBox>(form, "txtUrl").Text = _Servers.FeedUrl("verify.xml");
@@ -97,6 +100,17 @@ namespace NI3.Tests
 			Click(form, "btnOk_Click");
 			Assert.Single(Logic.GetFeedList(NewsListView.Latest));
 			Assert.Equal("Renamed", Logic.GetFeed(feed.ID, NewsListView.Latest).Title);
+
+			form = new FeedForm(feed.ID);
+			form.Show();
+			Field<TextBox>(form, "txtUrl").Text = _Servers.FeedUrl("moved.xml");
+			Click(form, "btnStep1_Click");
+			name = Field<TextBox>(form, "txtName");
+			Assert.True(PumpUntil(() => name.Text == "Moved feed"));
+			Click(form, "btnOk_Click");
+			Control.CheckForIllegalCrossThreadCalls = false;
+			Assert.Same(feed, Assert.Single(Logic.GetFeedList(NewsListView.Latest).AllValues));
+			Assert.Equal(_Servers.FeedUrl("moved.xml"), feed.Url);
 			UILogic.Settings.PreferencesHaveChanged = false;
 		}
 
@@ -112,6 +126,7 @@ namespace NI3.Tests
 			FindFeedsForm form = new FindFeedsForm();
 			form.Show();
 			ListView list = Field<ListView>(form, "smartFeeds");
+			Control.CheckForIllegalCrossThreadCalls = true;
 
 			string[] Search(string option)
 			{
@@ -126,6 +141,7 @@ namespace NI3.Tests
 			Assert.Equal(new[] { "Python insider" }, Search("optSearchKeyword"));
 			Assert.Equal(new[] { "Debian news+", "Python insider", "Mono project news", "GNOME planet" }, Search("optSearchPopular"));
 			Assert.Equal(new[] { "GNOME planet", "Python insider", "Debian news+", "Mono project news" }, Search("optSearchLatest"));
+			Control.CheckForIllegalCrossThreadCalls = false;
 
 			list.Items[0].Checked = true;
 			Click(form, "btnOk_Click");

@@ -1,4 +1,5 @@
 using System.Linq;
+using System.Reflection;
 using System.Windows.Forms;
 using BeldeRia.NI3.Plugin;
 using Xunit;
@@ -33,6 +34,10 @@ namespace NI3.Tests
 			Assert.True(UILogic.OpenFeedWindow());
 			Assert.Contains(Application.OpenForms.Cast<Form>(), f => f.Text == "Preferences" && f.Visible);
 			Assert.Contains(Application.OpenForms.Cast<Form>(), f => f.Text == "Find Feeds" && f.Visible);
+
+			Assert.True(UILogic.CloseAllChildWindows());
+			Assert.All(new[] { "_PreferencesWindow", "_FeedWindow", "_FindFeedsWindow" },
+				window => Assert.True(((Form)typeof(UILogic).GetField(window, BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).IsDisposed));
 		}
 	}
 }

@@ -291,6 +291,12 @@ namespace BeldeRia.NI3.Plugin
 
 		private void CompleteParseFeed(bool callSuccess, ResponseParserGetContent response)
 		{
+			// The parser calls back on a worker thread; the form is changed on its own thread.
+			if (this.InvokeRequired)
+			{
+				this.Invoke(new GetContentEventHandler(CompleteParseFeed), new object[] { callSuccess, response });
+				return;
+			}
 			this.Cursor = System.Windows.Forms.Cursors.Default;
 			btnStep1.Enabled = true;
 			btnCancel.Enabled = true;
@@ -312,6 +318,9 @@ namespace BeldeRia.NI3.Plugin
 					// Setting the name fires txtName_TextChanged, which enables OK when the parsed
 					// title is not blank.
 					txtName.Text = response.Parser.Feed.Title;
+					// An edited feed keeps its ID, so saving updates it rather than adding a copy.
+					if (_Feed != null)
+						response.Parser.Feed.ID = _Feed.ID;
 					_Feed = response.Parser.Feed;
 					break;
 			}			

@@ -374,6 +374,12 @@ namespace BeldeRia.NI3.Plugin
         /// </summary>
         private void FindFeedsCompleted(bool callSuccess, ResponseFindFeeds response)
         {
+            // The web service calls back on a worker thread; the form is changed on its own thread.
+            if (this.InvokeRequired)
+            {
+                this.Invoke(new FindFeedsEventHandler(FindFeedsCompleted), new object[] { callSuccess, response });
+                return;
+            }
             this.Cursor = Cursors.Default;
             btnOk.Enabled = true;
             btnSearch.Enabled = true;
@@ -387,7 +393,7 @@ namespace BeldeRia.NI3.Plugin
                     // Set found feeds
                     _FeedListFound.Clear();
                     // After this copy, Control.Invoke runs UpdateFeedList on the thread that owns
-                    // the form, since the list control must be changed on that thread.
+                    // the form, which is already this one.
                     for(int i=0; i < response.FeedList.Count; i++)
                         _FeedListFound.Add(response.FeedList[i]);
 
@@ -558,8 +564,8 @@ namespace BeldeRia.NI3.Plugin
         #region Mouse down on list view
         /// <summary>
         /// Right-click shows the Visit site menu only when the pointer is over an item. The menu
-        /// then acts on SelectedItem, which this handler does not change. Exceptions are caught and
-        /// logged so they do not leave the event.
+        /// then acts on SelectedItem, which this handler sets to that item. Exceptions are caught
+        /// and logged so they do not leave the event.
         /// </summary>
         private void smartFeeds_MouseDown(object sender, MouseEventArgs e)
         {
@@ -573,6 +579,7 @@ namespace BeldeRia.NI3.Plugin
                         CheckedListBoxItem listItem = listBox.GetItemAtPoint(new Point(e.X, e.Y)) as CheckedListBoxItem;
                         if (listItem != null)
                         {
+                            listBox.SelectedItem = listItem;
                             this.mnuFeed.Show(listBox, new Point(e.X, e.Y));
                         }
                     }

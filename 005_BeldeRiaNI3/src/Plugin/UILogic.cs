@@ -337,11 +337,19 @@ namespace BeldeRia.NI3.Plugin
         {
             try
             {
-                // Only the preferences window is closed here; the feed and search windows are left
-                // as they are.
                 if (_PreferencesWindow != null && !_PreferencesWindow.IsDisposed)
                 {
                     _PreferencesWindow.Close();
+                }
+
+                if (_FeedWindow != null && !_FeedWindow.IsDisposed)
+                {
+                    _FeedWindow.Close();
+                }
+
+                if (_FindFeedsWindow != null && !_FindFeedsWindow.IsDisposed)
+                {
+                    _FindFeedsWindow.Close();
                 }
             }
             catch
