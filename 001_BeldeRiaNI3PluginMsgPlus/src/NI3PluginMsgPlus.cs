@@ -588,18 +588,18 @@ namespace BeldeRia.NI3.Plugin.MsgPlus
 		public bool Initialize(int nVersion, string sUserEmail, MessengerAPI.MessengerClass oMessenger)
 		{
 			_PublicVersion = nVersion;
-			// This assigns the parameter to itself; the field backing oMessenger is never set
-			// here.
-			oMessenger = oMessenger;
+			_oMessenger = oMessenger;
 			PluginInitialize();
 			return true;
 		}
 		
 		public object Uninitialize()
 		{
-			// The update and preferences timers are not stopped here.
+			// Initialize makes new timers, so these only stop.
 			TimerVerifyToDisplayToast.Stop();
 			TimerRefreshFeeds.Stop();
+			TimerCheckUpdate.Stop();
+			TimerVerifyPreferencesChanged.Stop();
 			UILogic.CloseAllChildWindows();
 			UILogic.SaveSettingsToDisk();
 			BeldeRia.NI3.Client.Logic.SaveSettingsToDisk();

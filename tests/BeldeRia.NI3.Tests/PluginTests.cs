@@ -53,15 +53,9 @@ namespace NI3.Tests
 			return plugin;
 		}
 
-		/// <summary>
-		/// Uninitializes the plug-in, then stops the two timers Uninitialize leaves running, as the
-		/// host does when it unloads the plug-in.
-		/// </summary>
 		internal static void Stop(Plugin plugin)
 		{
 			plugin.Uninitialize();
-			TestServers.Field<Timer>(plugin, "_TimerCheckUpdate").Stop();
-			TestServers.Field<Timer>(plugin, "_TimerVerifyPreferencesChanged").Stop();
 		}
 
 		internal static string[] FeedTitles()
