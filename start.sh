@@ -10,7 +10,7 @@ port=${NI3_PORT:-8080}
 log=${TMPDIR:-/tmp}/NI3Server.log
 
 dotnet build NI3.slnx -nologo -v quiet >"$log" || { cat "$log"; exit 1; }
-plugin_dir=$PWD/001_BeldeRiaNI3PluginMsgPlus/bin/Debug/net48
+plugin_dir=$PWD/BeldeRia.NI3.Plugin.MsgPlus/bin/Debug/net48
 
 mono stubs/NI3Server/bin/Debug/net48/NI3Server.exe "$port" >"$log" 2>&1 &
 server=$!
