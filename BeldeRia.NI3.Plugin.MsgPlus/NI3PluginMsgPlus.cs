@@ -58,14 +58,12 @@ namespace BeldeRia.NI3.Plugin.MsgPlus
 			{
 				sMessage = sMessage.Substring(0, 255);
 			}
-			bool functionReturnValue = false;
 			
 			MPPluginConst.MPL_TOAST_INFO oToastInfo = default(MPPluginConst.MPL_TOAST_INFO);
 			System.Runtime.InteropServices.GCHandle hHandleMsgPtr = default(System.Runtime.InteropServices.GCHandle);
 			System.Runtime.InteropServices.GCHandle hHandleTitlePtr = default(System.Runtime.InteropServices.GCHandle);
-			System.Runtime.InteropServices.GCHandle hHandleSoundPtr = default(System.Runtime.InteropServices.GCHandle);
+			System.Runtime.InteropServices.GCHandle hHandleToastInfoPtr = default(System.Runtime.InteropServices.GCHandle);
 			int nMsgID;
-			int nRetValue;
 			
 			System.Runtime.InteropServices.GCHandle hHandleProgramPtr = default(System.Runtime.InteropServices.GCHandle);
 			// An empty title, program or message is sent as a null address (0) rather than pinned,
@@ -113,11 +111,11 @@ namespace BeldeRia.NI3.Plugin.MsgPlus
 			// The struct is boxed and pinned so its address can travel in wParam; every pinned
 			// handle stays alive until SendMessage returns, because the receiver reads the strings
 			// through these raw addresses during the synchronous call.
-			hHandleSoundPtr = System.Runtime.InteropServices.GCHandle.Alloc(oToastInfo, System.Runtime.InteropServices.GCHandleType.Pinned);
+			hHandleToastInfoPtr = System.Runtime.InteropServices.GCHandle.Alloc(oToastInfo, System.Runtime.InteropServices.GCHandleType.Pinned);
 			// SendMessage blocks until every top-level window has handled the broadcast, so
 			// freeing the handles right after it is in order. The return value is ignored and the
 			// method always reports true.
-			nRetValue = SendMessage(HWND_BROADCAST, nMsgID, hHandleSoundPtr.AddrOfPinnedObject().ToInt32(), 1);
+			SendMessage(HWND_BROADCAST, nMsgID, hHandleToastInfoPtr.AddrOfPinnedObject().ToInt32(), 1);
 			if (oToastInfo.sTitle != 0)
 			{
 				hHandleTitlePtr.Free();
@@ -130,9 +128,8 @@ namespace BeldeRia.NI3.Plugin.MsgPlus
 			{
 				hHandleMsgPtr.Free();
 			}
-			hHandleSoundPtr.Free();
-			functionReturnValue = true;
-			return functionReturnValue;
+			hHandleToastInfoPtr.Free();
+			return true;
 		}
 		
 		/// <summary>
@@ -141,8 +138,6 @@ namespace BeldeRia.NI3.Plugin.MsgPlus
 		/// </summary>
 		public static bool SetNewName(string sName)
 		{
-			bool functionReturnValue = false;
-			
 			System.Runtime.InteropServices.GCHandle hHandleNamePtr;
 			int nMsgID;
 			int nRetValue;
@@ -150,15 +145,7 @@ namespace BeldeRia.NI3.Plugin.MsgPlus
 			nMsgID = RegisterWindowMessage("MessengerPlus_SetName");
 			nRetValue = SendMessage(HWND_BROADCAST, nMsgID, hHandleNamePtr.AddrOfPinnedObject().ToInt32(), 1);
 			hHandleNamePtr.Free();
-			if (nRetValue == 0)
-			{
-				functionReturnValue = false;
-			}
-			else
-			{
-				functionReturnValue = true;
-			}
-			return functionReturnValue;
+			return nRetValue != 0;
 		}
 	}
 	[ClassInterface(ClassInterfaceType.None), Guid("D18515D1-3E31-4518-B1F2-636D90A6E770"), Microsoft.VisualBasic.ComClass(Plugin.ClassId, Plugin.InterfaceId, Plugin.EventsId)]
@@ -418,7 +405,7 @@ namespace BeldeRia.NI3.Plugin.MsgPlus
 			string sDefaultBrowserAfter = "";
 			string sMsg;
 			sDefaultBrowserPath = BeldeRia.NI3.Client.Helper.GetDefaultBrowserFilePath();
-			if (Microsoft.VisualBasic.CompilerServices.StringType.StrCmp(sDefaultBrowserPath, "", false) != 0)
+			if (sDefaultBrowserPath != "")
 			{
 				sDefaultBrowserExe = sDefaultBrowserPath + " \"";
 				sDefaultBrowserAfter = "\"";
@@ -466,15 +453,13 @@ namespace BeldeRia.NI3.Plugin.MsgPlus
 		
 		private string HelperGetPluginDir()
 		{
-			string functionReturnValue;
-			
 			string sPluginPath = "";
 			try
 			{
 				// On failure the error is logged and an empty string is returned, so callers then
 				// build paths rooted at "\\".
 				sPluginPath = BeldeRia.NI3.Client.Logic.LoadKeyFromRegistry("", "");
-				if (Microsoft.VisualBasic.CompilerServices.StringType.StrCmp(sPluginPath, "", false) == 0)
+				if (sPluginPath == "")
 				{
 					throw (new Exception("Plugin dir is not accessible"));
 				}
@@ -483,27 +468,21 @@ namespace BeldeRia.NI3.Plugin.MsgPlus
 			{
 				BeldeRia.NI3.Client.Logic.AddDebugLog("Error while trying to get the plugin directory from registry: " + exp.Message, "Main", LogType.Error);
 			}
-			functionReturnValue = sPluginPath;
-			return functionReturnValue;
+			return sPluginPath;
 		}
 		
 		private string HelperGetUserHTMLFilePath()
 		{
-			string functionReturnValue;
-			
 			// The page sits in the per-user application data folder under the product name set in
 			// PluginInitialize, so that name must be set before this is called.
 			string sUserApp = BeldeRia.NI3.Client.Helper.GetUserApplicationDataPath() + "BeldeRia Technologies\\" + BeldeRia.NI3.Client.Logic.Settings.PRODUCT_NAME + "\\";
 			// The folder is made here too, since the first session writes the page before any save.
 			System.IO.Directory.CreateDirectory(sUserApp);
-			functionReturnValue = sUserApp + "news.html";
-			return functionReturnValue;
+			return sUserApp + "news.html";
 		}
 		
-		private object SaveNewsToRSS()
+		private void SaveNewsToRSS()
 		{
-			object functionReturnValue = default(object);
-			
 			string sXSLFilePath = HelperGetPluginDir() + "\\xsl\\";
 			if (UILogic.Settings.Language == AppLanguage.French)
 			{
@@ -514,7 +493,6 @@ namespace BeldeRia.NI3.Plugin.MsgPlus
 				sXSLFilePath = sXSLFilePath + "rss2_en.xsl";
 			}
 			BeldeRia.NI3.Client.Logic.SaveAllNewsToHtml(sXSLFilePath, HelperGetUserHTMLFilePath());
-			return functionReturnValue;
 		}
 		
 		private void _ParserManager_FeedStarted(bool callSuccess, Feed feed)
@@ -688,8 +666,7 @@ namespace BeldeRia.NI3.Plugin.MsgPlus
 		
 		public bool ReceiveNotify(string sNotifyCode, string sText, string sContactName, object oConversationWnd, ref string sTextToSend)
 		{
-			bool functionReturnValue = false;
-			return functionReturnValue;
+			return false;
 		}
 		
 		private void oMessenger_OnSignin(int hr)
