@@ -175,7 +175,7 @@ namespace BeldeRia.NI3.Client
 			{
 				// Only set when UseProxy is on; otherwise the default proxy of
 				// SoapHttpClientProtocol is kept.
-				this.Proxy = (IWebProxy)Helper.GetProxyObject();
+				this.Proxy = Helper.GetProxyObject();
 			}
 		}
 		#endregion
