@@ -408,13 +408,13 @@ namespace BeldeRia.NI3.Plugin
 
 		private void btnStep1_Click(object sender, System.EventArgs e)
 		{
-			string _url = Helper.UrlWithoutMyRssCache(txtUrl.Text.Trim());
+			string url = Helper.UrlWithoutMyRssCache(txtUrl.Text.Trim());
 			// Check if URL has changed
-			if (_Feed == null || _Feed.Url != _url)
+			if (_Feed == null || _Feed.Url != url)
 			{
 				// Check if Feed already exist in database
-				Feed _exist = Logic.GetFeed(_url, NewsListView.Latest);
-				if (_exist != null) 
+				Feed existingFeed = Logic.GetFeed(url, NewsListView.Latest);
+				if (existingFeed != null) 
 				{
 					System.Windows.Forms.MessageBox.Show(this, UILogic.Text.Show("feedErrorAlreadyExist"), UILogic.Text.Show("genError"), MessageBoxButtons.OK, MessageBoxIcon.Error);		
 					return;
@@ -428,7 +428,7 @@ namespace BeldeRia.NI3.Plugin
             btnCancel.Enabled = false;
 			this.Cursor = System.Windows.Forms.Cursors.WaitCursor;
 			Parser parser = new Parser();
-			parser.Url = _url;                    
+			parser.Url = url;                    
 			parser.GetContentCompleted += new BeldeRia.NI3.Client.GetContentEventHandler(CompleteParseFeed);
 			parser.BeginGetContent();            
 		}

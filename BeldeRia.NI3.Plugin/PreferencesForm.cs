@@ -1018,8 +1018,8 @@ namespace BeldeRia.NI3.Plugin
 				Logic.AddDebugLog("Newer version of application is available for download.", "Preferences", LogType.Debug);
 				// Yes is the default button, and choosing it opens the download page from the
 				// response in the default browser.
-				DialogResult reponse = System.Windows.Forms.MessageBox.Show(this, UILogic.Text.Show("mainUpdateNewVersion"), UILogic.Text.Show("mainUpdateTitle"), MessageBoxButtons.YesNo, MessageBoxIcon.Warning, MessageBoxDefaultButton.Button1);
-				if (reponse == DialogResult.Yes)
+				DialogResult answer = System.Windows.Forms.MessageBox.Show(this, UILogic.Text.Show("mainUpdateNewVersion"), UILogic.Text.Show("mainUpdateTitle"), MessageBoxButtons.YesNo, MessageBoxIcon.Warning, MessageBoxDefaultButton.Button1);
+				if (answer == DialogResult.Yes)
 				{
 					Helper.BrowserDefaultOpenUrl(response.WebDownloadPage);
 				}
@@ -1168,12 +1168,12 @@ namespace BeldeRia.NI3.Plugin
 			{
 				if (e.Button == System.Windows.Forms.MouseButtons.Right)
 				{
-					ListViewItem SelectedNode;
-					SelectedNode = lvwFeeds.GetItemAt(e.X, e.Y);
-					if (SelectedNode != null)
+					ListViewItem clickedItem;
+					clickedItem = lvwFeeds.GetItemAt(e.X, e.Y);
+					if (clickedItem != null)
 					{
 						// A failed cast is caught below and only logged, and no menu appears.
-						_SelectedIdFeed = (int) SelectedNode.Tag;
+						_SelectedIdFeed = (int) clickedItem.Tag;
 
 						// The point is relative to lvwFeeds, which matches the mouse coordinates
 						// carried in e.
