@@ -158,7 +158,7 @@ namespace BeldeRia.NI3.Client
                 tempFeed.DateLastParsed = DateTime.Now;
 
                 feed = response.Parser.Feed;
-				if (callSuccess && feed != null && tempFeed != null && response.Parser.LastErrorCode == ParserErrorCode.NoError)
+				if (callSuccess && feed != null && response.Parser.LastErrorCode == ParserErrorCode.NoError)
 				{
 					// Items are processed from last to first, so the first item in the feed is added
 					// last.
